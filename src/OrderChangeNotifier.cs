@@ -103,7 +103,7 @@ public class OrderChangeNotifier : IDisposable
                 // Only removals with a write-off type count. Plain deletions never trigger a
                 // wastage report.
                 var removedOrderItemsIds = order.Items
-                    .Where(i => i.Deleted && i.DeletionMethod.RemovalType.WriteoffType != WriteoffType.None)
+                    .Where(i => i.Deleted && i.DeletionMethod.RemovalType.WriteoffType != RemovalWriteoffTypes.None)
                     .Select(i => i.Id).ToList();
 
                 if (removedOrderItemsIds.Count == 0) return;
