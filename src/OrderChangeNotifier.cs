@@ -164,7 +164,7 @@ public class OrderChangeNotifier : IDisposable
                 
                 // The cache is written only after both posts succeed. After a failure, the next
                 // notification with the same removals sends again.
-                _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds));
+                _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cashedItemsInfo.IterationNumber });
             }
 
             catch (Exception ex)
