@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Disposables;
@@ -29,7 +30,7 @@ public class OrderChangeNotifier : IDisposable
     private readonly IOrderMapper _orderMapper = DependencyInjectionContainer.ResolveService<IOrderMapper>();
 
     private readonly List<Guid> _closedOrdersIds;
-    private readonly List<Guid> _stornedOrdersIds;
+    private readonly ConcurrentBag<Guid> _stornedOrdersIds;
 
     private readonly CompositeDisposable _subscriptions;
 
@@ -44,10 +45,9 @@ public class OrderChangeNotifier : IDisposable
             .Select(o => o.Id)
             .ToList();
         
-        _stornedOrdersIds = orders
+        _stornedOrdersIds = new ConcurrentBag<Guid>(orders
             .Where(o => o.Status == OrderStatus.Deleted)
-            .Select(o => o.Id)
-            .ToList();
+            .Select(o => o.Id));
         
         _subscriptions = new CompositeDisposable
         {
@@ -127,6 +127,9 @@ public class OrderChangeNotifier : IDisposable
                     var removedItemsCount = cashedItemsInfo.RemovedItemsCount;
 
                     await _apiClient.PostAsync(ApiEndpoints.CreateOrChangeOrder, orderDtoDeleted);
+                    // Written once the wastage is posted, so notifications during the wait skip
+                    // these removals. After a failed post, the next notification sends again.
+                    _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cashedItemsInfo.IterationNumber });
                     
                     await Task.Delay(TimeSpan.FromSeconds(30));
 
@@ -147,6 +150,7 @@ public class OrderChangeNotifier : IDisposable
                     var orderDtoDeleted = _orderMapper.ToDto(order, cashedItemsInfo);
                     
                     await _apiClient.PostAsync(ApiEndpoints.CreateOrChangeOrder, orderDtoDeleted);
+                    _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cashedItemsInfo.IterationNumber });
                     
                     await Task.Delay(TimeSpan.FromSeconds(30));
 
@@ -161,10 +165,6 @@ public class OrderChangeNotifier : IDisposable
 
                 
                 _logger.Info($"Cancel order id: {order.Id} number: {order.Number} has been successfully sent");
-                
-                // The cache is written only after both posts succeed. After a failure, the next
-                // notification with the same removals sends again.
-                _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cashedItemsInfo.IterationNumber });
             }
 
             catch (Exception ex)

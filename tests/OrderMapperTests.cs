@@ -69,7 +69,7 @@ public sealed class OrderMapperTests : IDisposable
     {
         var modifier = Front.Modifier("Cheese", amount: 3);
         var line = Front.Line("Burger", amount: 3);
-        line.AssignedModifiers = [modifier];
+        line.AssignedModifiers = [modifier, Front.Modifier("Onion", amount: 0)];
         var order = Front.NewOrder(OrderStatus.Closed, line);
         order.AppliedDiscounts =
         [
@@ -80,7 +80,8 @@ public sealed class OrderMapperTests : IDisposable
         var mapped = _mapper.ToDto(order).Items.Single();
 
         Assert.Equal(2m, mapped.UnitPrice.DiscountAmount);
-        Assert.Equal(3m, mapped.Modifiers.Single().UnitPrice.DiscountAmount);
+        Assert.Equal(3m, mapped.Modifiers[0].UnitPrice.DiscountAmount);
+        Assert.Equal((0m, 0m, 12m), (mapped.Modifiers[1].Quantity, mapped.Modifiers[1].UnitPrice.DiscountAmount, mapped.Modifiers[1].UnitPrice.IncludingTax));
     }
 
     [Fact]

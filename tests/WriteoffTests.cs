@@ -25,6 +25,7 @@ public sealed class WriteoffTests : IDisposable
 
         Assert.True(await Front.Until(() => Front.Sales(_inventory, $"{order.Id}-wastage1").Length == 1, seconds: 5));
         Assert.Equal(["Soup"], Front.Sales(_inventory, $"{order.Id}-wastage1").Single().GetProperty("items").EnumerateArray().Select(i => i.GetProperty("name").GetString()));
+        Front.Changed(order);
         Assert.True(await Front.Until(() => Front.Posts(_inventory, $"webhooks/sales-orders/{order.Id}-wastage1/cancelled").Length == 1, seconds: 35));
         await Task.Delay(1000);
 

@@ -141,7 +141,8 @@ namespace Get.Plugin.RalleLin.Dtos
                                     {
                                         ExcludingTax = _vatCalculateHelper.CalculateExcludedVatSumForOrderItem(modifier),
                                         DiscountAmount = _discountCalculateHelper.CalculateDiscountSumForOrderItem(modifier, _order.AppliedDiscounts),
-                                        IncludingTax = modifier.ResultSum / modifier.Amount
+                                        // A modifier with zero amount, such as a removed default one, keeps its price.
+                                        IncludingTax = modifier.Amount == 0 ? modifier.Price : modifier.ResultSum / modifier.Amount
                                     }
                                 })
                                 .ToList();

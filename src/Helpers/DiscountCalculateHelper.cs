@@ -33,12 +33,11 @@ namespace Get.Plugin.RalleLin.Helpers
         }
 
         /// <summary>
-        /// Per-unit share: a discount of 6 on a modifier with amount 3 gives 2. A zero amount makes
-        /// the division throw.
+        /// Per-unit share: a discount of 6 on a modifier with amount 3 gives 2. A zero amount gives 0.
         /// </summary>
         public decimal CalculateDiscountSumForOrderItem(IOrderModifierItem item, IReadOnlyList<IAppliedDiscountItem> discounts)
         {
-            return GetDiscountForProduct(item.Id, discounts) / item.Amount;
+            return item.Amount == 0 ? 0 : GetDiscountForProduct(item.Id, discounts) / item.Amount;
         }
 
         private decimal GetDiscountForProduct(IOrderProductItem item, IReadOnlyList<IAppliedDiscountItem> discounts)
