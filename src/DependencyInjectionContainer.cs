@@ -46,7 +46,7 @@ public static class DependencyInjectionContainer
         if (_serviceProvider == null)
             throw new InvalidOperationException("DI container has not been initialized. Call DIContainer.Initialize before using it.");
 
-        var service = Resto.Front.Api.Extensions.ServiceProviderExtensions.GetService<T>(_serviceProvider);
+        var service = _serviceProvider.GetService<T>();
 
         // A missing registration fails loudly here, so callers never receive null.
         if (service == null)

@@ -60,14 +60,6 @@ namespace Resto.Front.Api.Attributes
     }
 }
 
-namespace Resto.Front.Api.Extensions
-{
-    public static class ServiceProviderExtensions
-    {
-        public static T GetService<T>(this IServiceProvider serviceProvider) => (T)serviceProvider.GetService(typeof(T));
-    }
-}
-
 namespace Resto.Front.Api.Data.Security
 {
     public interface IUser
