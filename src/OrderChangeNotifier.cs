@@ -108,11 +108,11 @@ public class OrderChangeNotifier : IDisposable
 
                 if (removedOrderItemsIds.Count == 0) return;
                 
-                if (_orderCache.TryGetById(order.Id, out var cashedItemsInfo))
+                if (_orderCache.TryGetById(order.Id, out var cachedItemsInfo))
                 {
                     // SequenceEqual is order-sensitive, so the same ids in a different order count
                     // as a change.
-                    if (cashedItemsInfo.RemovedOrderItemIds.SequenceEqual(removedOrderItemsIds))
+                    if (cachedItemsInfo.RemovedOrderItemIds.SequenceEqual(removedOrderItemsIds))
                     {
                         _logger.Info($"Order id: {order.Id} number: {order.Number} has equals removed items from cache, skipping..");
                         return;
@@ -120,16 +120,16 @@ public class OrderChangeNotifier : IDisposable
 
                     // The iteration number becomes the wastage suffix, e.g. the third round posts
                     // "-wastage3".
-                    cashedItemsInfo.IterationNumber += 1;
+                    cachedItemsInfo.IterationNumber += 1;
                 
-                    var orderDtoDeleted = _orderMapper.ToDto(order, cashedItemsInfo);
+                    var orderDtoDeleted = _orderMapper.ToDto(order, cachedItemsInfo);
 
-                    var removedItemsCount = cashedItemsInfo.RemovedItemsCount;
+                    var removedItemsCount = cachedItemsInfo.RemovedItemsCount;
 
                     await _apiClient.PostAsync(ApiEndpoints.CreateOrChangeOrder, orderDtoDeleted);
                     // Written once the wastage is posted, so notifications during the wait skip
                     // these removals. After a failed post, the next notification sends again.
-                    _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cashedItemsInfo.IterationNumber });
+                    _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cachedItemsInfo.IterationNumber });
                     
                     await Task.Delay(TimeSpan.FromSeconds(30));
 
@@ -139,18 +139,18 @@ public class OrderChangeNotifier : IDisposable
                         return;
                     }
 
-                    await _apiClient.PostAsync<OrderRequest>(ApiEndpoints.CreateCancelledOrderEndpoint(order.Id, cashedItemsInfo.IterationNumber), data: null);
+                    await _apiClient.PostAsync<OrderRequest>(ApiEndpoints.CreateCancelledOrderEndpoint(order.Id, cachedItemsInfo.IterationNumber), data: null);
                 }
                 
                 else
                 {
-                    cashedItemsInfo = new RemovedOrderItemsInfo();
-                    cashedItemsInfo.IterationNumber += 1;
+                    cachedItemsInfo = new RemovedOrderItemsInfo();
+                    cachedItemsInfo.IterationNumber += 1;
                     
-                    var orderDtoDeleted = _orderMapper.ToDto(order, cashedItemsInfo);
+                    var orderDtoDeleted = _orderMapper.ToDto(order, cachedItemsInfo);
                     
                     await _apiClient.PostAsync(ApiEndpoints.CreateOrChangeOrder, orderDtoDeleted);
-                    _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cashedItemsInfo.IterationNumber });
+                    _orderCache.AddOrUpdate(order.Id, new RemovedOrderItemsInfo(removedOrderItemsIds) { IterationNumber = cachedItemsInfo.IterationNumber });
                     
                     await Task.Delay(TimeSpan.FromSeconds(30));
 
@@ -160,7 +160,7 @@ public class OrderChangeNotifier : IDisposable
                         return;
                     }
 
-                    await _apiClient.PostAsync<OrderRequest>(ApiEndpoints.CreateCancelledOrderEndpoint(order.Id, cashedItemsInfo.IterationNumber), data: null);
+                    await _apiClient.PostAsync<OrderRequest>(ApiEndpoints.CreateCancelledOrderEndpoint(order.Id, cachedItemsInfo.IterationNumber), data: null);
                 }
 
                 
