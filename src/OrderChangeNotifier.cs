@@ -124,8 +124,6 @@ public class OrderChangeNotifier : IDisposable
                 
                     var orderDtoDeleted = _orderMapper.ToDto(order, cachedItemsInfo);
 
-                    var removedItemsCount = cachedItemsInfo.RemovedItemsCount;
-
                     await _apiClient.PostAsync(ApiEndpoints.CreateOrChangeOrder, orderDtoDeleted);
                     // Written once the wastage is posted, so notifications during the wait skip
                     // these removals. After a failed post, the next notification sends again.
