@@ -76,15 +76,12 @@ namespace Get.Plugin.RalleLin.Dtos
         {
             // Only product and compound items are supported; any other root item type throws and
             // stops the whole mapping.
-            return (item as IOrderProductItem switch
-                       {
-                           not null => MapProductItem(item as IOrderProductItem),
-                           _ => item as IOrderCompoundItem switch
-                                    {
-                                        not null => MapCompoundItem(item as IOrderCompoundItem),
-                                        _ => throw new ArgumentException("Unsupported order item type: " + item.GetType().Name)
-                                    }
-                   });
+            return item switch
+                   {
+                       IOrderProductItem productItem => MapProductItem(productItem),
+                       IOrderCompoundItem compoundItem => MapCompoundItem(compoundItem),
+                       _ => throw new ArgumentException("Unsupported order item type: " + item.GetType().Name)
+                   };
         }
 
         private OrderItemDto MapProductItem(IOrderProductItem item)
